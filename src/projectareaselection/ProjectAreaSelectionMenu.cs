@@ -33,10 +33,13 @@ namespace com.ibm.team.workitem.ui.projectareaselection
 			{
 				selectedProjectArea = null;
 			}
-			ProjectAreaWorkingCopy projectArea = GetProjectArea();
-			if (!inactiveOnDefault && projectArea != null)
+			if (!inactiveOnDefault)
 			{
-				Select(projectArea);
+				ProjectAreaWorkingCopy projectArea = GetProjectArea();
+				if (projectArea != null)
+				{
+					Select(projectArea);
+				}
 			}
 		}
 
