@@ -5,9 +5,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using com.ibm.team.foundation.core.operationrunner;
 using com.ibm.team.process.common;
 using com.ibm.team.process.ui.wizards;
 using com.ibm.team.repository.common;
+using com.ibm.team.workitem.client.internalimpl;
 using com.ibm.team.workitem.query.rest.dto;
 using com.ibm.team.workitem.rest.dto;
 using com.ibm.team.workitem.ui.explorer.attributes;
@@ -52,7 +54,7 @@ namespace com.ibm.team.workitem.ui.dialogs.workitemselection
 			// one.
 			projectAreaMenu.SetInactiveOnDefault(true);			
 			projectAreaMenu.UpdateEnablement += new EventHandler(dialogMenu_UpdateEnablement);
-			ProjectAreaInfo = new System.Collections.ObjectModel.ObservableCollection<WorkItemMenuWrapper>();
+			ProjectAreaInfo = new ObservableCollection<WorkItemMenuWrapper>();
 		}
 
 		private void WorkItemSelectionUserControl_Loaded(object sender, System.Windows.RoutedEventArgs e)
@@ -134,7 +136,7 @@ namespace com.ibm.team.workitem.ui.dialogs.workitemselection
 			// is ignored.
 			while (obj != null && !(obj is ListBoxItem))
 			{
-				obj = System.Windows.Media.VisualTreeHelper.GetParent(obj);
+				obj = VisualTreeHelper.GetParent(obj);
 			}
 			if (obj == null)
 			{
@@ -241,7 +243,7 @@ namespace com.ibm.team.workitem.ui.dialogs.workitemselection
 			return projectArea;
 		}
 
-		public System.Collections.Generic.List<WorkItemSummary> GetWorkItems()
+		public List<WorkItemSummary> GetWorkItems()
 		{
 			return workItemSelector.GetWorkItems();
 		}
@@ -283,7 +285,7 @@ namespace com.ibm.team.workitem.ui.dialogs.workitemselection
 				String repoLabel = projectArea.Parent.ConnectionInfo.RepositoryURI;
 				if (MruProjectAreas == null)
 				{
-					MruProjectAreas = new System.Collections.Generic.Dictionary<String, String>(1);
+					MruProjectAreas = new Dictionary<String, String>(1);
 				}
 				//remove existing entry
 				if (MruProjectAreas.ContainsKey(repoLabel))
@@ -376,23 +378,23 @@ namespace com.ibm.team.workitem.ui.dialogs.workitemselection
 
 		private void GetWorkItemAttributesOperation()
 		{
-			com.ibm.team.foundation.core.operationrunner.IProgressViewer progressViewer = new com.ibm.team.foundation.core.operationrunner.HiddenProgressViewer();
-			com.ibm.team.foundation.core.operationrunner.OperationRunner<string, string> operationRunner = new com.ibm.team.foundation.core.operationrunner.OperationRunner<string, string>(progressViewer);
-			operationRunner.Run(new com.ibm.team.foundation.core.operationrunner.OperationRunner<string, string>.RunWithProgress(GetWorkItemAttributes), "workItemType", new com.ibm.team.foundation.core.operationrunner.OperationRunner<string,string>.RunCompleted(RunCompleted));
+			IProgressViewer progressViewer = new HiddenProgressViewer();
+			OperationRunner<string, string> operationRunner = new OperationRunner<string, string>(progressViewer);
+			operationRunner.Run(new OperationRunner<string, string>.RunWithProgress(GetWorkItemAttributes), "workItemType", new OperationRunner<string,string>.RunCompleted(RunCompleted));
 		}
 
-		private string GetWorkItemAttributes(string attributeType, com.ibm.team.foundation.core.operationrunner.IProgressMonitor monitor)
+		private string GetWorkItemAttributes(string attributeType, IProgressMonitor monitor)
 		{
-			monitor = com.ibm.team.foundation.core.operationrunner.ProgressMonitorUtil.BeginWork(monitor, WorkItemUILibraryResources.RETRIEVING_WORK_ITEM, 100);
+			monitor = ProgressMonitorUtil.BeginWork(monitor, WorkItemUILibraryResources.RETRIEVING_WORK_ITEM, 100);
 			try
 			{				
-				var workItemClient = com.ibm.team.workitem.client.internalimpl.WorkItemClient.DefaultInstance;
+				var workItemClient = WorkItemClient.DefaultInstance;
 				monitor.Worked(10);
 				// 10 units for setup, 80 for fetching the editable properties and 10 in the
 				// finally block add up to the 100 units begun above, even when the fetch throws or
 				// is cancelled.
-				workItemEditableProperties = workItemClient.GetWorkItemEditableProperties(projectArea, null, null, null, new com.ibm.team.foundation.core.operationrunner.SubProgressMonitor(monitor, 80));
-				com.ibm.team.foundation.core.operationrunner.ProgressMonitorUtil.CheckCancel(monitor);				
+				workItemEditableProperties = workItemClient.GetWorkItemEditableProperties(projectArea, null, null, null, new SubProgressMonitor(monitor, 80));
+				ProgressMonitorUtil.CheckCancel(monitor);				
 				return null;
 			}
 			finally
@@ -412,7 +414,7 @@ namespace com.ibm.team.workitem.ui.dialogs.workitemselection
 			// type filtering stays off, since a null selected type searches all types.
 			List<UIItemDTO> uiItemList = new List<UIItemDTO>();
 			UIItemDTO defaultItem = new UIItemDTO();
-			defaultItem.Label = com.ibm.team.workitem.ui.resources.WorkItemUILibraryResources.LightweightWorkItemCreator_WorkItemType_Any;
+			defaultItem.Label = WorkItemUILibraryResources.LightweightWorkItemCreator_WorkItemType_Any;
 			defaultItem.Id = "Any";
 			uiItemList.Add(defaultItem);
 			// The handler is detached while the type list is rebuilt so that filling the combo
