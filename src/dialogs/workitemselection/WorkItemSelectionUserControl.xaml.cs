@@ -425,10 +425,9 @@ namespace com.ibm.team.workitem.ui.dialogs.workitemselection
 			{
 				foreach (var itemSet in workItemEditableProperties.AllValues)
 				{
-					string attributeName;
 					// Only the "workItemType" attribute set fills the combo; the "Any" entry stays
 					// first so that it is the default filter.
-					if (((attributeName = itemSet.AttributeName) != null) && attributeName == "workItemType")
+					if (itemSet.AttributeName == "workItemType")
 					{
 						uiItemList.AddRange(itemSet.UiItems);
 						workitemTypeCombo.ItemsSource = uiItemList;
