@@ -404,7 +404,7 @@ namespace com.ibm.team.workitem.ui.dialogs.workitemselection
 			}
 		}
 
-		private void RunCompleted(string fileItem, object result, bool cancelled, Exception error)
+		private void RunCompleted(string attributeType, object result, bool cancelled, Exception error)
 		{
 			if (cancelled)
 			{
