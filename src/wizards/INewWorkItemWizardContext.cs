@@ -13,7 +13,7 @@ namespace com.ibm.team.workitem.ui.wizards
     public interface INewWorkItemWizardContext
     {
         ProjectAreaWorkingCopy ProjectArea { get; set; }
-        com.ibm.team.workitem.ui.explorer.attributes.WorkItemType Type { get; set; }
+        WorkItemType Type { get; set; }
         ProjectAreaWorkingCopy LastProjectAreaUsed { get; set; }
         List<ProjectAreaWorkingCopy> AvailableProjectAreas { get; }
     }
